@@ -11,7 +11,6 @@ using System.IO;
 using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Web.Services;
 using DotNetNuke.ComponentModel;
-using DotNetNuke.Services.FileSystem.Internal;
 using System.Web.Mvc;
 
 namespace DotNetNuke.Modules.ActiveSocialMigrator.Services

@@ -5,7 +5,6 @@ using System.Web.Mvc;
 using Active.Modules.Social;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Entities.Users.Social;
 using DotNetNuke.Modules.ActiveSocialMigrator.Data;
 using DotNetNuke.Security;
 using DotNetNuke.Services.Exceptions;
