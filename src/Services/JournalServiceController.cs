@@ -62,7 +62,8 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                         Start = 0;
                     }
                     //get journals
-                    journalInfo = objJournal.JournalList(PortalSettings.PortalId, PortalSettings.UserId, -1, -1, -1, Start, 40, string.Empty, 2, string.Empty);
+                    journalInfo = objJournal.JournalList(PortalSettings.PortalId, PortalSettings.UserId, -1, -1, -1, Start, MaxJournal - Start, string.Empty, 2, string.Empty);
+                    MaxJournal = Start;
                     JournalTypeMapping TypeMapping = new JournalTypeMapping();
                     DotNetNuke.Modules.ActiveSocialMigrator.Data.GroupsDB objGroup = new GroupsDB();
 
