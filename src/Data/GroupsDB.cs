@@ -22,7 +22,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Data
                     GroupName = dr["GroupName"] as string,
                     GroupDescription = dr["GroupDescription"] as string,
                     AccessType = (GroupAccessTypes)Convert.ToInt32(dr["AccessType"]),
-                    GroupOwner = new UserInfo { PortalID = PortalId, UserID = Convert.ToInt32(dr["GroupOwnerId"]), DisplayName = dr["OwnerDisplayName"] as string },
+                    GroupOwner = new UserInfo { UserID = Convert.ToInt32(dr["GroupOwnerId"]), DisplayName = dr["OwnerDisplayName"] as string },
                     City = dr["City"] as string,
                     Country = dr["Country"] as string,
                     Region = dr["Region"] as string,

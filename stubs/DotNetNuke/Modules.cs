@@ -68,18 +68,15 @@ namespace DotNetNuke.Entities.Modules.Actions
 {
     public class ModuleAction
     {
-        public int ID { get; set; }
         public string Title { get; set; }
         public string Url { get; set; }
     }
 
     public class ModuleActionCollection : List<ModuleAction>
     {
-        public ModuleAction Add(int id, string title, string cmdName, string cmdArg, string icon, string url, bool useActionEvent, SecurityAccessLevel secure, bool visible, bool newWindow)
+        public void Add(int id, string title, string cmdName, string cmdArg, string icon, string url, bool useActionEvent, SecurityAccessLevel secure, bool visible, bool newWindow)
         {
-            var action = new ModuleAction { ID = id, Title = title, Url = url };
-            Add(action);
-            return action;
+            Add(new ModuleAction { Title = title, Url = url });
         }
     }
 }
