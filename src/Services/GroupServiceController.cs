@@ -15,7 +15,7 @@ using System.Web.Mvc;
 
 namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
 {
-    [DnnAuthorize()]
+    [DnnAuthorize(StaticRoles = "Administrators")]
     public class GroupServiceController : DnnController
     {
 
@@ -94,7 +94,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                         if (folder != null)
                         {
                             var fileName = Path.GetFileName(str);
-                            var fileStream = File.Open(str, FileMode.Open);
+                            using var fileStream = File.Open(str, FileMode.Open);
                             var file = fileManager.AddFile(folder, fileName, fileStream);
                             role.IconFile = "FileID=" + file.FileId;
                             objRole.UpdateRole(role);

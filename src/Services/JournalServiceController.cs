@@ -21,7 +21,7 @@ using DotNetNuke.Modules.ActiveSocialMigrator.Data;
 
 namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
 {
-    [DnnAuthorize()]
+    [DnnAuthorize(StaticRoles = "Administrators")]
     public class JournalServiceController : DnnController
     {
         [AcceptVerbs(HttpVerbs.Post)]
@@ -43,6 +43,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
             }
             catch (Exception ex)
             {
+                return Json(new { success = ex.Message });
             }
 
             int Start = 0;
@@ -128,7 +129,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                                 var fileName = Path.GetFileName(linkPath);
                                                 try
                                                 {
-                                                    var fileStream = File.Open(linkPath, FileMode.Open);
+                                                    using var fileStream = File.Open(linkPath, FileMode.Open);
                                                     var file = fileManager.AddFile(folder, fileName, fileStream);
                                                     var rawUrl = "fileid=" + file.FileId;
                                                     jItem.ItemData.ImageUrl = string.Format("{0}/LinkClick.aspx?fileticket={1}", Globals.ApplicationPath, UrlUtils.EncryptParameter(UrlUtils.GetParameterValue(rawUrl)));
@@ -176,7 +177,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                         if (folder != null)
                                         {
                                             var fileName = Path.GetFileName(linkPath);
-                                            var fileStream = File.Open(linkPath, FileMode.Open);
+                                            using var fileStream = File.Open(linkPath, FileMode.Open);
                                             var file = fileManager.AddFile(folder, fileName, fileStream);
                                             var rawUrl = "fileid=" + file.FileId;
                                             jItem.ItemData.Url = string.Format("{0}/LinkClick.aspx?fileticket={1}", Globals.ApplicationPath, UrlUtils.EncryptParameter(UrlUtils.GetParameterValue(rawUrl)));
@@ -225,7 +226,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                             var fileName = Path.GetFileName(linkPath);
                                             try
                                             {
-                                                var fileStream = File.Open(linkPath, FileMode.Open);
+                                                using var fileStream = File.Open(linkPath, FileMode.Open);
                                                 var file = fileManager.AddFile(folder, fileName, fileStream);
                                                 var rawUrl = "fileid=" + file.FileId;
                                                 jItem.ItemData.Url = string.Format("{0}/LinkClick.aspx?fileticket={1}", Globals.ApplicationPath, UrlUtils.EncryptParameter(UrlUtils.GetParameterValue(rawUrl)));
@@ -247,6 +248,8 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                         }
                         catch (Exception exc)
                         {
+                            sOut += "Journal " + oResult.JournalId + ": " + exc.Message + " ";
+                            continue;
                         }
                         objJournal.UpdateJournalDates(oResult.JournalId, oResult.DateCreated);
 

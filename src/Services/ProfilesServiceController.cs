@@ -14,7 +14,7 @@ using DotNetNuke.Services.FileSystem;
 
 namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
 {
-    [DnnAuthorize()]
+    [DnnAuthorize(StaticRoles = "Administrators")]
     public class ProfilesServiceController : DnnController
     {
         [AcceptVerbs(HttpVerbs.Post)]
@@ -42,7 +42,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                         userid = Convert.ToInt32(str);
                         var user = UserController.GetUser(PortalSettings.PortalId, userid, true);
                         var folder = folderManager.GetUserFolder(user);
-                        var stream = File.Open(f1.FullName, FileMode.Open);
+                        using var stream = File.Open(f1.FullName, FileMode.Open);
                         var file = fileManager.AddFile(folder, f1.Name, stream, overwrite: true);
                         stream.Close();
                         stream.Dispose();

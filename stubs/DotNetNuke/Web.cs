@@ -48,9 +48,10 @@ namespace DotNetNuke.Web.Services
         }
     }
 
-    // Sign-in is not rebuilt: the attribute only marks the controllers.
+    // Sign-in is not rebuilt: the attribute only marks the controllers and the roles the host would let in.
     public class DnnAuthorizeAttribute : Attribute
     {
+        public string StaticRoles { get; set; }
     }
 
     public interface IMapRoute
