@@ -83,8 +83,8 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
             {
                 if (!string.IsNullOrEmpty(oGroup.GroupIcon))
                 {
-                    var str = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/_icons/gp_{1}.png", (object)this.PortalSettings.PortalId, (object)oGroup.GroupId));
-                    if (File.Exists(str))
+                    var iconPath = PathUtils.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/_icons/gp_{1}.png", this.PortalSettings.PortalId, oGroup.GroupId));
+                    if (File.Exists(iconPath))
                     {
                         IFolderInfo folder = folderManager.GetFolder(this.PortalSettings.PortalId, "Groups/" + role.RoleID);
                         if (folder == null)
@@ -93,8 +93,8 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                         }
                         if (folder != null)
                         {
-                            var fileName = Path.GetFileName(str);
-                            using var fileStream = File.Open(str, FileMode.Open);
+                            var fileName = Path.GetFileName(iconPath);
+                            using var fileStream = File.Open(iconPath, FileMode.Open);
                             var file = fileManager.AddFile(folder, fileName, fileStream);
                             role.IconFile = "FileID=" + file.FileId;
                             objRole.UpdateRole(role);
@@ -108,14 +108,14 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
             #endregion
 
 
-            objRole.AddUserRole(PortalSettings.PortalId, oGroup.GroupOwner.UserID, role.RoleID, RoleStatus.Approved, true, global::DotNetNuke.Common.Utilities.Null.NullDate, global::DotNetNuke.Common.Utilities.Null.NullDate);
+            objRole.AddUserRole(PortalSettings.PortalId, oGroup.GroupOwner.UserID, role.RoleID, RoleStatus.Approved, true, Null.NullDate, Null.NullDate);
 
             DataTable objGroupMembers = objGroup.Groups_Members_List(oGroup.GroupId, PortalSettings.PortalId, 1, 0, Int32.MaxValue, false);
             foreach (DataRow row in objGroupMembers.Rows)
             {
                 try
                 {
-                    objRole.AddUserRole(PortalSettings.PortalId, Convert.ToInt32(row["UserId"].ToString()), role.RoleID, RoleStatus.Approved, false, global::DotNetNuke.Common.Utilities.Null.NullDate, global::DotNetNuke.Common.Utilities.Null.NullDate);
+                    objRole.AddUserRole(PortalSettings.PortalId, Convert.ToInt32(row["UserId"].ToString()), role.RoleID, RoleStatus.Approved, false, Null.NullDate, Null.NullDate);
                 }
                 catch
                 {

@@ -108,11 +108,11 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                     var sFolder = "";
                                     if (oResult.GroupId > 0)
                                     {
-                                        sFolder = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/{1}/gallery", (object)this.PortalSettings.PortalId, (object)oResult.GroupId));
+                                        sFolder = PathUtils.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/{1}/gallery", this.PortalSettings.PortalId, oResult.GroupId));
                                     }
                                     else
                                     {
-                                        sFolder = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/profiles/{1}/gallery", (object)this.PortalSettings.PortalId, (object)oResult.UserId));
+                                        sFolder = PathUtils.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/profiles/{1}/gallery", this.PortalSettings.PortalId, oResult.UserId));
                                     }
 
                                     if (oResult.GroupId > 0)
@@ -158,11 +158,11 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                 var sFolder = "";
                                 if (oResult.GroupId > 0)
                                 {
-                                    sFolder = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/{1}/files", (object)this.PortalSettings.PortalId, (object)oResult.GroupId));
+                                    sFolder = PathUtils.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/groups/{1}/files", this.PortalSettings.PortalId, oResult.GroupId));
                                 }
                                 else
                                 {
-                                    sFolder = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/profiles/{1}/files", (object)this.PortalSettings.PortalId, (object)oResult.UserId));
+                                    sFolder = PathUtils.Instance.MapPath(string.Format("~/Portals/{0}/activesocial/profiles/{1}/files", this.PortalSettings.PortalId, oResult.UserId));
                                 }
 
                                 if (oResult.GroupId > 0)
@@ -184,7 +184,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
 
                                             // This will set the to the icon based on the local file extension of where we are coming from
                                             var imageUrl = IconController.IconURL("Ext" + file.Extension, "32x32");
-                                            if (!File.Exists(DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(imageUrl)))
+                                            if (!File.Exists(PathUtils.Instance.MapPath(imageUrl)))
                                             {
                                                 // If the icon doesn't exist for this type of filem then use this blank File icon. (IF you uploaded docx, dotx, ppt, or other office file types, you will get a non existant icon & get an ugly box icon instead)
                                                 imageUrl = IconController.IconURL("File", "32x32");
@@ -211,7 +211,7 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
                                 jItem.ItemData.Title = oResult.JournalDataItems[0].Title;
                                 jItem.Body = null;
                                 jItem.Summary = oResult.JournalDataItems[0].Summary;
-                                var sFile = DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(oResult.JournalDataItems[0].ImgUrl);
+                                var sFile = PathUtils.Instance.MapPath(oResult.JournalDataItems[0].ImgUrl);
                                 if (oResult.GroupId > 0)
                                     if (File.Exists(sFile + "lg\\" + oResult.JournalDataItems[0].Title))
                                     {

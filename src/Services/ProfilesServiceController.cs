@@ -24,22 +24,22 @@ namespace DotNetNuke.Modules.ActiveSocialMigrator.Services
             IFileManager fileManager = FileManager.Instance;
             IFolderManager folderManager = FolderManager.Instance;
             string ProfilePicPath = PathUtils.Instance.FormatFolderPath(PortalSettings.HomeDirectory + "/activesocial/profiles/_icons");
-            string str;
+            string userIdText;
             int userid;
             #region Copy Profile Pictures
-            if (!Directory.Exists(DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(ProfilePicPath)))
+            if (!Directory.Exists(PathUtils.Instance.MapPath(ProfilePicPath)))
             {
                 return Json(new { success = "No profile pictures found." });
             }
-            DirectoryInfo dir = new DirectoryInfo(DotNetNuke.ComponentModel.ComponentBase<DotNetNuke.Common.Utilities.IPathUtils, DotNetNuke.Common.Utilities.PathUtils>.Instance.MapPath(ProfilePicPath));
+            DirectoryInfo dir = new DirectoryInfo(PathUtils.Instance.MapPath(ProfilePicPath));
             foreach (System.IO.FileInfo f1 in dir.GetFiles("pp_*.png"))
             {
                 try
                 {
-                    str = f1.Name.Replace("pp_", "").Replace(".png", "");
-                    if (!str.Contains("_")) 
+                    userIdText = f1.Name.Replace("pp_", "").Replace(".png", "");
+                    if (!userIdText.Contains("_")) 
                     {
-                        userid = Convert.ToInt32(str);
+                        userid = Convert.ToInt32(userIdText);
                         var user = UserController.GetUser(PortalSettings.PortalId, userid, true);
                         var folder = folderManager.GetUserFolder(user);
                         using var stream = File.Open(f1.FullName, FileMode.Open);
